@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using Microsoft.Win32;
 using RenvaVex.Common;
 using Xunit;
@@ -33,19 +38,90 @@ namespace TaskbarDock.Tests
         }
     }
 
+    /// <summary>
+    /// Starts the built launcher as a user does, under Mono, from an install folder of its own.
+    /// </summary>
     public sealed class LauncherTests : IClassFixture<InstallDirectoryFixture>, IDisposable
     {
+        static readonly string BinDir = typeof(LauncherTests).Assembly
+          .GetCustomAttributes<AssemblyMetadataAttribute>().Single(Item => Item.Key == "BinDir").Value;
+
         readonly InstallDirectoryFixture InstallDirectory;
+        readonly List<string> Folders = new List<string>();
+        readonly string Folder;
 
         public LauncherTests(InstallDirectoryFixture Fixture)
         {
             InstallDirectory = Fixture;
             InstallDirectory.Set(null);
+            Folder = NewInstallFolder();
         }
 
         public void Dispose()
         {
             InstallDirectory.Set(null);
+            Folders.ForEach(Item => Directory.Delete(Item, true));
+        }
+
+        string NewInstallFolder()
+        {
+            string Result = Path.Combine(Path.GetTempPath(), "TaskbarDockTests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Result);
+            Folders.Add(Result);
+            foreach (string Item in Directory.GetFiles(BinDir))
+                File.Copy(Item, Path.Combine(Result, Path.GetFileName(Item)));
+            return Result;
+        }
+
+        /// <summary>
+        /// Returns what the launcher and the program that it started printed, once both ended.
+        /// </summary>
+        string Run(params string[] Args)
+        {
+            var Info = new ProcessStartInfo("mono", string.Join(" ",
+              new[] { Path.Combine(Folder, "TaskbarDockUI.Stub.exe") }.Concat(Args).Select(Arg => '"' + Arg + '"')))
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process Launcher = Process.Start(Info))
+            {
+                var Output = Launcher.StandardOutput.ReadToEndAsync();
+                if (!Output.Wait(20000))
+                    Launcher.Kill();
+                Assert.True(Launcher.WaitForExit(1000), "the launcher did not end");
+                Assert.Equal(0, Launcher.ExitCode);
+                return Output.Result;
+            }
+        }
+
+        [Theory]
+        [InlineData("BinsSettings.exe in {0}:")]
+        [InlineData("BinsSettings.exe in {0}: [x]", "/settingscommand", "x")]
+        [InlineData("Bins.exe in {0}: [a b] [c]", "/COMMAND", "a b", "c")]
+        [InlineData("Bins.exe in {0}: [/servicecommand]", "/ServiceCommand", "/servicecommand")]
+        [InlineData("Bins.exe in {0}: [/install]", "/settingscommand", "/install")]
+        [InlineData("Bins.exe in {0}: [x] [/startup]", "x", "/startup")]
+        public void TheFirstSwitchAndTheCommandsChooseTheProgram(string Expected, params string[] Args)
+        {
+            Assert.Equal(string.Format(Expected, Folder) + "\n", Run(Args));
+        }
+
+        [Fact]
+        public void ProgramsStartFromTheInstallDirectoryElseBesideTheLauncher()
+        {
+            string Other = NewInstallFolder();
+            InstallDirectory.Set(Other);
+            Assert.Equal("Bins.exe in " + Other + ": [x]\n", Run("/command", "x"));
+
+            InstallDirectory.Set(Path.Combine(Other, "missing"));
+            Assert.Equal("Bins.exe in " + Folder + ": [x]\n", Run("/command", "x"));
+        }
+
+        [Fact]
+        public void NothingStartsWithoutBothProgramsOrWhenToldToDoNothing()
+        {
+            Assert.Equal("", Run("/donothing"));
+            Assert.Equal("", Run("/dospacer"));
+            File.Delete(Path.Combine(Folder, "BinsSettings.exe"));
+            Assert.Equal("", Run("/command", "x"));
         }
 
         [Fact]
