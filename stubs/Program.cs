@@ -1,6 +1,6 @@
 // Stand-in for Bins.exe and BinsSettings.exe, the product's own programs that the launcher
-// starts. It prints the name that it was started as, its working folder and each argument in
-// brackets, and does nothing else.
+// starts, and for the shell's Recycle Bin folder. It prints the name that it was started as, its
+// working folder and each argument in brackets, and does nothing else.
 using System;
 using System.IO;
 using System.Linq;

@@ -75,12 +75,14 @@ namespace TaskbarDock.Tests
 
         /// <summary>
         /// Returns what the launcher and the program that it started printed, once both ended.
+        /// Their trash is the install folder's data/Trash.
         /// </summary>
         string Run(params string[] Args)
         {
             var Info = new ProcessStartInfo("mono", string.Join(" ",
               new[] { Path.Combine(Folder, "TaskbarDockUI.Stub.exe") }.Concat(Args).Select(Arg => '"' + Arg + '"')))
             { UseShellExecute = false, RedirectStandardOutput = true };
+            Info.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(Folder, "data");
             using (Process Launcher = Process.Start(Info))
             {
                 var Output = Launcher.StandardOutput.ReadToEndAsync();
@@ -130,6 +132,38 @@ namespace TaskbarDock.Tests
             Assert.Equal("", Settings.InstallDirectory);
             Settings.InstallDirectory = "/opt/bins";
             Assert.Equal("/opt/bins", Settings.InstallDirectory);
+        }
+
+        [Fact]
+        public void ShowSpacerBlinksUnderTheAppIdThenEnds()
+        {
+            var Clock = Stopwatch.StartNew();
+            Assert.Equal("AppUserModelID: My.App\n", Run("/showspacer", "My.App"));
+            Assert.InRange(Clock.Elapsed.TotalSeconds, 3, 15);
+
+            Clock.Restart();
+            Assert.Equal("", Run("/showspacer"));
+            Assert.InRange(Clock.Elapsed.TotalSeconds, 0, 3);
+        }
+
+        [Fact]
+        public void EmptyRecycleBinEmptiesTheTrash()
+        {
+            string Trash = Path.Combine(Folder, "data", "Trash");
+            Directory.CreateDirectory(Path.Combine(Trash, "files", "folder"));
+            Directory.CreateDirectory(Path.Combine(Trash, "info"));
+            foreach (string Item in new[] { "files/file", "files/folder/inner", "info/file.trashinfo", "info/folder.trashinfo" })
+                File.WriteAllText(Path.Combine(Trash, Item), "");
+
+            Assert.Equal("", Run("/emptyrecyclebin"));
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(Trash, "files")));
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(Trash, "info")));
+        }
+
+        [Fact]
+        public void RecycleBinOpensTheRecycleBinFolder()
+        {
+            Assert.Equal("::{645FF040-5081-101B-9F08-00AA002F954E} in " + Folder + ":\n", Run("/recyclebin"));
         }
     }
 }
