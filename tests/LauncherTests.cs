@@ -59,7 +59,6 @@ namespace TaskbarDock.Tests
 
         public void Dispose()
         {
-            InstallDirectory.Set(null);
             Folders.ForEach(Item => Directory.Delete(Item, true));
         }
 
