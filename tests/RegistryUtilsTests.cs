@@ -74,14 +74,18 @@ namespace TaskbarDock.Tests
             Assert.Equal("y", RegistryUtils.LoadCU(Key, "Kept"));
         }
 
-        [Fact]
-        public void DeleteKeyRemovesTheKeyWithItsContentsAndAMissingOneThrows()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DeleteKeyRemovesTheKeyWithItsContentsAndAMissingOneThrows(bool LocalMachine)
         {
-            RegistryUtils.SaveCU(Key + @"\Child", "Value", "x");
-            RegistryUtils.DeleteKeyCU("Key", Parent);
-            Assert.Null(Registry.CurrentUser.OpenSubKey(Key));
-            Assert.NotNull(Registry.CurrentUser.OpenSubKey(Parent));
-            Assert.Throws<ArgumentException>(() => RegistryUtils.DeleteKeyCU("Key", Parent));
+            RegistryKey BaseKey = LocalMachine ? Registry.LocalMachine : Registry.CurrentUser;
+            Action<string, string> DeleteKey = LocalMachine ? (Action<string, string>)RegistryUtils.DeleteKeyLM : RegistryUtils.DeleteKeyCU;
+            RegistryUtils.Save(Key + @"\Child", "Value", "x", BaseKey);
+            DeleteKey(Parent, "Key");
+            Assert.Null(BaseKey.OpenSubKey(Key));
+            Assert.NotNull(BaseKey.OpenSubKey(Parent));
+            Assert.Throws<ArgumentException>(() => DeleteKey(Parent, "Key"));
         }
     }
 }

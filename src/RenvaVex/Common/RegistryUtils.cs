@@ -112,9 +112,9 @@ namespace RenvaVex.Common
         /// <param name="SubKey">The key, in which the subkey is.</param>
         public static void DeleteKeyCU(string SubKey, string KeyName)
         {
-            // The first argument is forwarded as the name of the key to delete and the second as
-            // the parent path below HKEY_CURRENT_USER, so call it as (key to delete, parent).
-            DeleteKey(SubKey, KeyName, Registry.CurrentUser);
+            // The first argument is the parent path below HKEY_CURRENT_USER and the second the
+            // name of the key to delete, so call it as (parent, key to delete).
+            DeleteKey(KeyName, SubKey, Registry.CurrentUser);
         }
 
         /// <summary>
@@ -124,9 +124,9 @@ namespace RenvaVex.Common
         /// <param name="SubKey">The key, in which the subkey is.</param>
         public static void DeleteKeyLM(string SubKey, string KeyName)
         {
-            // As in DeleteKeyCU, the first argument is the key to delete and the second its parent
-            // path, here below HKEY_LOCAL_MACHINE.
-            DeleteKey(SubKey, KeyName, Registry.LocalMachine);
+            // As in DeleteKeyCU, the first argument is the parent path, here below
+            // HKEY_LOCAL_MACHINE, and the second the key to delete.
+            DeleteKey(KeyName, SubKey, Registry.LocalMachine);
         }
 
         /// <summary>
