@@ -24,17 +24,17 @@ namespace TaskbarDockUI.Stub
 
             try
             {
-                string test = TaskbarDock.Settings.InstallDirectory;
+                string InstallFolder = TaskbarDock.Settings.InstallDirectory;
 
                 // An empty or stale registry path falls back to the launcher's own folder.
-                if (!Directory.Exists(test))
-                    test = CurrentFolder;
+                if (!Directory.Exists(InstallFolder))
+                    InstallFolder = CurrentFolder;
 
-                if (!Directory.Exists(test))
+                if (!Directory.Exists(InstallFolder))
                     return;
 
-                string FilePath = Path.Combine(test, "Bins.exe");
-                string SettingsPath = Path.Combine(test, "BinsSettings.exe");
+                string FilePath = Path.Combine(InstallFolder, "Bins.exe");
+                string SettingsPath = Path.Combine(InstallFolder, "BinsSettings.exe");
                 string RunMe = SettingsPath;
 
                 // Both programs must exist even though only one is started; otherwise nothing
@@ -116,17 +116,17 @@ namespace TaskbarDockUI.Stub
                         try
                         {
                             SetCurrentProcessExplicitAppUserModelID(Args[1]);
-                            Form Temp = new FormNoActivate();
-                            Temp.Text = "";
-                            Temp.CreateControl();
-                            Temp.FormBorderStyle = FormBorderStyle.None;
-                            Temp.Width = 1;
-                            Temp.Height = 1;
-                            Temp.StartPosition = FormStartPosition.Manual;
+                            Form Spacer = new FormNoActivate();
+                            Spacer.Text = "";
+                            Spacer.CreateControl();
+                            Spacer.FormBorderStyle = FormBorderStyle.None;
+                            Spacer.Width = 1;
+                            Spacer.Height = 1;
+                            Spacer.StartPosition = FormStartPosition.Manual;
                             // A 1x1 borderless window far off-screen shows only as a taskbar
                             // button.
-                            Temp.Left = -10000;
-                            Temp.Top = -10000;
+                            Spacer.Left = -10000;
+                            Spacer.Top = -10000;
                             int TimesBlinked = 0;
                             Timer Blinker = new Timer();
                             // Application.Run shows the form first, and each tick toggles it. The
@@ -136,22 +136,22 @@ namespace TaskbarDockUI.Stub
                             Blinker.Tick +=
                               (Sender, EventArgs) =>
                               {
-                                  if (Temp.Visible)
+                                  if (Spacer.Visible)
                                   {
-                                      Temp.Visible = false;
+                                      Spacer.Visible = false;
                                       Blinker.Interval = 500;
                                       TimesBlinked++;
                                       if (TimesBlinked >= 4)
-                                          Temp.Close();
+                                          Spacer.Close();
                                   }
                                   else
                                   {
-                                      Temp.Visible = true;
+                                      Spacer.Visible = true;
                                       Blinker.Interval = 500;
                                   }
                               };
                             Blinker.Start();
-                            Application.Run(Temp);
+                            Application.Run(Spacer);
 
                         }
                         catch { }
