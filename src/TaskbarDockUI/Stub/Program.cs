@@ -207,8 +207,7 @@ namespace TaskbarDockUI.Stub
         [DllImport("shell32.dll", EntryPoint = "SetCurrentProcessExplicitAppUserModelID")]
         public static extern uint SetCurrentProcessExplicitAppUserModelID([MarshalAs(UnmanagedType.LPWStr)] string AppID);
 
-        [DllImport
-        ("Shell32.dll", CharSet = CharSet.Unicode)]
-        private static extern uint SHEmptyRecycleBin(IntPtr Zero1, IntPtr Zero2, uint dwFlags);
+        [DllImport("Shell32.dll", CharSet = CharSet.Unicode)]
+        private static extern uint SHEmptyRecycleBin(IntPtr hwnd, IntPtr pszRootPath, uint dwFlags);
     }
 }
