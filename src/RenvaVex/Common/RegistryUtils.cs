@@ -138,26 +138,19 @@ namespace RenvaVex.Common
         /// <param name="BaseKey">The registry's root key.</param>
         public static void Save(string SubKey, string ValueName, object Value, RegistryKey BaseKey)
         {
-            // The empty finally catches nothing, so access and argument errors from creating the
-            // key or writing the value reach the caller. Only a blank SubKey makes the save
-            // silently do nothing.
-            try
+            // Access and argument errors from creating the key or writing the value reach the
+            // caller. Only a blank SubKey makes the save silently do nothing.
+            // Creation is always requested, so any missing keys along the path are made before
+            // writing.
+            using (RegistryKey key = GetKey(BaseKey, SubKey, true, true))
             {
-                // Creation is always requested, so any missing keys along the path are made before
-                // writing.
-                using (RegistryKey key = GetKey(BaseKey, SubKey, true, true))
-                {
-                    if (key == null)
-                        return;
+                if (key == null)
+                    return;
 
-                    // The value kind follows the .NET type: string gives REG_SZ, string[]
-                    // REG_MULTI_SZ, byte[] REG_BINARY and int REG_DWORD. An existing value of any
-                    // kind is overwritten; a null Value throws.
-                    key.SetValue(ValueName, Value);
-                }
-            }
-            finally
-            {
+                // The value kind follows the .NET type: string gives REG_SZ, string[]
+                // REG_MULTI_SZ, byte[] REG_BINARY and int REG_DWORD. An existing value of any
+                // kind is overwritten; a null Value throws.
+                key.SetValue(ValueName, Value);
             }
         }
 
